@@ -108,7 +108,7 @@ public class Game : MonoBehaviour
 			{
 				if(character.gameObject.rigidbody2D.velocity.y > 0)
 				{
-					if(character.CharacterType == Character.Type.BAIFU) {
+					if(character.CharacterType == Character.Type.BAI_FU) {
 						Physics2D.IgnoreLayerCollision(12, 11, true);
 					}
 					else if(character.CharacterType == Character.Type.SHAOLIN) {
