@@ -367,7 +367,6 @@ public class Game : MonoBehaviour
 						boundCharacters[j] = false;
 						inputControllers[j].BindCharacter(null);
 					}
-					break;
 				}
 				randomIndex = Random.Range(0, inputControllers.Count);
 			}
