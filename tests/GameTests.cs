@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -12,6 +13,7 @@ public class GameTests
 	private const int COUNTDOWN_FRAMES = 200;
 	private const int ROUND_FRAMES = 2500;
 	private const int WINNER_FRAMES = 250;
+	private static readonly string[] NAMES = { "BaiFu", "Shaolin", "Taoist" };
 	private readonly StringWriter output = new StringWriter();
 	
 	public GameTests()
@@ -33,6 +35,44 @@ public class GameTests
 	private static GameObject Find(string name)
 	{
 		return GameObject.Find(name);
+	}
+	
+	private static Transform Character(string name)
+	{
+		return Find(name + "(Clone)").transform;
+	}
+	
+	// Puts the characters on the ground at these x and lets them settle.
+	private static void Place(float baiFuX, float shaolinX, float taoistX)
+	{
+		float[] xs = { baiFuX, shaolinX, taoistX };
+		for(int i = 0; i < 3; i++)
+		{
+			Character(NAMES[i]).position = new Vector3(xs[i], 0, 0);
+		}
+		Frames(20);
+	}
+	
+	// The character that a key layout drives: the one that it turns from facing right to facing left.
+	private static string Bound(KeyCode left, KeyCode right)
+	{
+		Frames(2, right);
+		Frames(1);
+		string[] facingRight = NAMES.Where(name => Character(name).localScale.x > 0).ToArray();
+		Frames(2, left);
+		Frames(1);
+		return facingRight.Single(name => Character(name).localScale.x < 0);
+	}
+	
+	// A health bar as the GUI line shows it.
+	private static string Bar(float health)
+	{
+		return " | UI/healthBar_empty | UI/healthBar_full " + health.ToString("F2", CultureInfo.InvariantCulture);
+	}
+	
+	private int Count(string text)
+	{
+		return output.ToString().Split(text).Length - 1;
 	}
 	
 	// Space on the title, the countdown, then the characters spawn and land.
@@ -95,7 +135,7 @@ public class GameTests
 	{
 		StartRound();
 		Assert.NotNull(Find("Level1(Clone)"));
-		float[] xs = new[] { "BaiFu", "Shaolin", "Taoist" }.Select(name => Find(name + "(Clone)").transform.position.x).ToArray();
+		float[] xs = NAMES.Select(name => Find(name + "(Clone)").transform.position.x).ToArray();
 		Assert.Equal(3, xs.Distinct().Count());
 		Assert.All(xs, x => Assert.Contains(x, new float[] { -6, -3, 4, 7 }));
 	}
@@ -104,7 +144,7 @@ public class GameTests
 	public void HudShowsScoresCountdownAndHealthBars()
 	{
 		StartRound();
-		string bar = " | UI/healthBar_empty | UI/healthBar_full 0.75";
+		string bar = Bar(0.75f);
 		Assert.Contains("gui: UI/P1 | UI/0_32 | UI/P2 | UI/0_32 | UI/P3 | UI/0_32 | UI/5_64 | UI/0_64" + bar + bar + bar, output.ToString());
 		Frames(300);
 		Assert.Contains("gui: UI/P1 | UI/0_32 | UI/P2 | UI/0_32 | UI/P3 | UI/0_32 | UI/4_64 | UI/4_64" + bar + bar + bar, output.ToString());
@@ -138,5 +178,128 @@ public class GameTests
 		Frames(8);
 		Assert.Contains("sound Sounds/BaiFu/Attack", output.ToString());
 		Assert.Equal("Characters/BaiFu/BaiFu_NormalAttack03", baiFu.sprite.name);
+	}
+	
+	[Fact]
+	public void EachKeyLayoutDrivesItsOwnCharacter()
+	{
+		StartRound();
+		Assert.Equal("BaiFu", Bound(KeyCode.A, KeyCode.D));
+		Assert.Equal("Shaolin", Bound(KeyCode.H, KeyCode.K));
+		Assert.Equal("Taoist", Bound(KeyCode.LeftArrow, KeyCode.RightArrow));
+	}
+	
+	[Fact]
+	public void WalkingMovesAtWalkSpeedTurnsAndStops()
+	{
+		StartRound();
+		Place(-6, 4, 7);
+		Frames(51, KeyCode.D);
+		Assert.Equal(-3.5f, Character("BaiFu").position.x, 2);
+		Assert.Contains("sound Sounds/BaiFu/Walk", output.ToString());
+		Frames(2);
+		float stopped = Character("BaiFu").position.x;
+		Frames(10);
+		Assert.Equal(stopped, Character("BaiFu").position.x);
+		Frames(11, KeyCode.A);
+		Assert.Equal(-1f, Character("BaiFu").localScale.x);
+		Assert.Equal(stopped - 0.5f, Character("BaiFu").position.x, 2);
+	}
+	
+	[Fact]
+	public void JumpRisesThroughTheOneWayPlatformAndLandsOnIt()
+	{
+		StartRound();
+		Place(1, -6, 7);
+		Frames(15, KeyCode.W);
+		Frames(100);
+		Assert.Equal(3.25f, Character("BaiFu").position.y, 2);
+		string text = output.ToString();
+		int jumped = text.IndexOf("to: JUMPING");
+		Assert.True(jumped > 0 && text.IndexOf("to: FALLING", jumped) > jumped && text.IndexOf("to: IDLE", jumped) > jumped);
+	}
+	
+	[Fact]
+	public void PunchHitsTheFacedNeighbourOnceByAttackTimesOneLessDefence()
+	{
+		StartRound();
+		Place(-1, 0, -2);
+		Frames(1, KeyCode.E);
+		Frames(30);
+		Assert.Equal(1, Count("sound Sounds/Shaolin/Hit"));
+		Assert.Contains("to: HIT", output.ToString());
+		// BaiFu's attack 0.3 on Shaolin's defence 0.25, then on Taoist's 0.
+		string shaolin = Bar(0.75f - 0.3f * (1f - 0.25f));
+		Assert.EndsWith(Bar(0.75f) + shaolin + Bar(0.75f), LastGui().TrimEnd());
+		Frames(2, KeyCode.A);
+		Frames(1, KeyCode.E);
+		Frames(30);
+		Assert.Equal(1, Count("sound Sounds/Taoist/Hit"));
+		Assert.EndsWith(shaolin + Bar(0.75f - 0.3f), LastGui().TrimEnd());
+	}
+	
+	[Fact]
+	public void PunchWithNobodyInReachHitsNothingAndAWalkerStopsBesideAnother()
+	{
+		StartRound();
+		Place(-4, 0, 7);
+		Frames(1, KeyCode.E);
+		Frames(30);
+		Assert.DoesNotContain("/Hit", output.ToString());
+		Frames(100, KeyCode.D);
+		Assert.Equal(-1f, Character("BaiFu").position.x, 2);
+		Assert.Equal(0f, Character("Shaolin").position.x, 2);
+	}
+	
+	[Fact]
+	public void KnockOutScoresForTheAttackersPlayerThenSwitchesAndRespawns()
+	{
+		StartRound();
+		Place(-1, 0, 7);
+		for(int i = 0; i < 4; i++)
+		{
+			Frames(1, KeyCode.E);
+			Frames(30);
+		}
+		Assert.Contains("gui: UI/P1 | UI/1_32 | UI/P2 | UI/0_32 | UI/P3 | UI/0_32", output.ToString());
+		Assert.Contains("sound Sounds/Shaolin/Death\nsound Sounds/Gong".Replace("\\n", Environment.NewLine), output.ToString());
+		Frames(200);
+		Assert.Contains("sound Sounds/Shaolin/Spawn", output.ToString());
+		Assert.NotEqual("BaiFu", Bound(KeyCode.A, KeyCode.D));
+		Assert.NotEqual("Shaolin", Bound(KeyCode.H, KeyCode.K));
+		Assert.NotEqual("Taoist", Bound(KeyCode.LeftArrow, KeyCode.RightArrow));
+	}
+	
+	[Fact]
+	public void FallingBelowTheLevelKillsBlinksAndRespawnsWithFullHealth()
+	{
+		StartRound();
+		Place(-6, -3, 25);
+		bool blinked = false;
+		for(int i = 0; i < 300; i++)
+		{
+			Frames(1);
+			blinked |= !Character("Taoist").GetComponent<SpriteRenderer>().enabled;
+		}
+		Assert.True(blinked);
+		Assert.Contains("sound Sounds/Taoist/Death", output.ToString());
+		Assert.Contains("sound Sounds/Gong", output.ToString());
+		Assert.Contains("sound Sounds/Taoist/Spawn", output.ToString());
+		Assert.Contains(Character("Taoist").position.x, new float[] { -6, -3, 4, 7 });
+		Assert.EndsWith(Bar(1f), LastGui().TrimEnd());
+	}
+	
+	[Fact]
+	public void CameraFramesTheCharactersAndNoneWalksMoreThanTheLimitAway()
+	{
+		StartRound();
+		Place(-6, -3, 4);
+		Transform camera = Find("Foreground Camera").transform;
+		Assert.Equal("(-2.50, 0.95, -10.00)", camera.position.ToString());
+		Assert.Equal(6.375f, Find("Foreground Camera").GetComponent<Camera>().orthographicSize, 3);
+		Assert.Equal(-2.5f * 3 / 8, Find("Parallax-Back Camera").transform.position.x, 3);
+		Assert.Equal(-2.5f * 6 / 8, Find("Parallax-Front Camera").transform.position.x, 3);
+		Frames(200, KeyCode.A);
+		Assert.InRange(4 - Character("BaiFu").position.x, 13.5f, 14f);
 	}
 }
