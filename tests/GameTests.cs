@@ -302,4 +302,19 @@ public class GameTests
 		Frames(200, KeyCode.A);
 		Assert.InRange(4 - Character("BaiFu").position.x, 13.5f, 14f);
 	}
+	
+	[Fact]
+	public void TheRoundsWinnerMessageReadsTheRoundsScores()
+	{
+		StartRound();
+		Game game = Find("Game").GetComponent<Game>();
+		game.IncreaseScore(Character("BaiFu").GetComponent<Character>());
+		game.IncreaseScore(Character("BaiFu").GetComponent<Character>());
+		Frames(ROUND_FRAMES);
+		Assert.Contains("gui: Player 1 won the round!", output.ToString());
+		Frames(WINNER_FRAMES + COUNTDOWN_FRAMES + 30);
+		game.IncreaseScore(Character("Shaolin").GetComponent<Character>());
+		Frames(ROUND_FRAMES);
+		Assert.Contains("gui: Player 2 won the round!", output.ToString());
+	}
 }

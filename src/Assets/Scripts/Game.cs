@@ -198,33 +198,33 @@ public class Game : MonoBehaviour
 			
 			string message = "Winner unknown (bug)";
 			
-			if(playerScores[0] > playerScores[1] && playerScores[0] > playerScores[1])
+			if(playerRoundScores[0] > playerRoundScores[1] && playerRoundScores[0] > playerRoundScores[1])
 			{
 				message = "Player 1 won the round!";
 			}
-			if(playerScores[1] > playerScores[0] && playerScores[1] > playerScores[2])
+			if(playerRoundScores[1] > playerRoundScores[0] && playerRoundScores[1] > playerRoundScores[2])
 			{
 				message = "Player 2 won the round!";
 			}
-			if(playerScores[2] > playerScores[0] && playerScores[2] > playerScores[1])
+			if(playerRoundScores[2] > playerRoundScores[0] && playerRoundScores[2] > playerRoundScores[1])
 			{
 				message = "Player 3 won the round!";
 			}
 			
-			if(playerScores[0] == playerScores[1] && playerScores[0] > playerScores[2])
+			if(playerRoundScores[0] == playerRoundScores[1] && playerRoundScores[0] > playerRoundScores[2])
 			{
 				message = "Player 1 and 2 won the round!";
 			}
-			if(playerScores[1] == playerScores[2] && playerScores[1] > playerScores[0])
+			if(playerRoundScores[1] == playerRoundScores[2] && playerRoundScores[1] > playerRoundScores[0])
 			{
 				message = "Player 2 and 3 won the round!";
 			}
-			if(playerScores[0] == playerScores[2] && playerScores[0] > playerScores[1])
+			if(playerRoundScores[0] == playerRoundScores[2] && playerRoundScores[0] > playerRoundScores[1])
 			{
 				message = "Player 1 and 3 won the round!";
 			}
 			
-			if(playerScores[0] == playerScores[1] && playerScores[1] == playerScores[2])
+			if(playerRoundScores[0] == playerRoundScores[1] && playerRoundScores[1] == playerRoundScores[2])
 			{
 				message = "Everyone won the round!";
 			}
