@@ -317,4 +317,19 @@ public class GameTests
 		Frames(ROUND_FRAMES);
 		Assert.Contains("gui: Player 2 won the round!", output.ToString());
 	}
+	
+	[Fact]
+	public void EverySwitchHandsEachPlayerAnotherCharacter()
+	{
+		StartRound();
+		string[] bound = (string[])NAMES.Clone();
+		for(int i = 0; i < 30; i++)
+		{
+			Find("Game").GetComponent<Game>().Switch();
+			string[] before = bound;
+			bound = new[] { Bound(KeyCode.A, KeyCode.D), Bound(KeyCode.H, KeyCode.K), Bound(KeyCode.LeftArrow, KeyCode.RightArrow) };
+			Assert.Equal(3, bound.Distinct().Count());
+			Assert.All(Enumerable.Range(0, 3), player => Assert.NotEqual(before[player], bound[player]));
+		}
+	}
 }
