@@ -64,6 +64,12 @@ public class GameTests
 		return facingRight.Single(name => Character(name).localScale.x < 0);
 	}
 	
+	// The characters that players 1, 2 and 3 drive.
+	private static string[] Bindings()
+	{
+		return new[] { Bound(KeyCode.A, KeyCode.D), Bound(KeyCode.H, KeyCode.K), Bound(KeyCode.LeftArrow, KeyCode.RightArrow) };
+	}
+	
 	// A health bar as the GUI line shows it.
 	private static string Bar(float health)
 	{
@@ -184,9 +190,7 @@ public class GameTests
 	public void EachKeyLayoutDrivesItsOwnCharacter()
 	{
 		StartRound();
-		Assert.Equal("BaiFu", Bound(KeyCode.A, KeyCode.D));
-		Assert.Equal("Shaolin", Bound(KeyCode.H, KeyCode.K));
-		Assert.Equal("Taoist", Bound(KeyCode.LeftArrow, KeyCode.RightArrow));
+		Assert.Equal(NAMES, Bindings());
 	}
 	
 	[Fact]
@@ -262,12 +266,11 @@ public class GameTests
 			Frames(30);
 		}
 		Assert.Contains("gui: UI/P1 | UI/1_32 | UI/P2 | UI/0_32 | UI/P3 | UI/0_32", output.ToString());
-		Assert.Contains("sound Sounds/Shaolin/Death\nsound Sounds/Gong".Replace("\\n", Environment.NewLine), output.ToString());
+		Assert.Contains("sound Sounds/Shaolin/Death\nsound Sounds/Gong", output.ToString());
 		Frames(200);
 		Assert.Contains("sound Sounds/Shaolin/Spawn", output.ToString());
-		Assert.NotEqual("BaiFu", Bound(KeyCode.A, KeyCode.D));
-		Assert.NotEqual("Shaolin", Bound(KeyCode.H, KeyCode.K));
-		Assert.NotEqual("Taoist", Bound(KeyCode.LeftArrow, KeyCode.RightArrow));
+		string[] bound = Bindings();
+		Assert.All(Enumerable.Range(0, 3), player => Assert.NotEqual(NAMES[player], bound[player]));
 	}
 	
 	[Fact]
@@ -327,7 +330,7 @@ public class GameTests
 		{
 			Find("Game").GetComponent<Game>().Switch();
 			string[] before = bound;
-			bound = new[] { Bound(KeyCode.A, KeyCode.D), Bound(KeyCode.H, KeyCode.K), Bound(KeyCode.LeftArrow, KeyCode.RightArrow) };
+			bound = Bindings();
 			Assert.Equal(3, bound.Distinct().Count());
 			Assert.All(Enumerable.Range(0, 3), player => Assert.NotEqual(before[player], bound[player]));
 		}
