@@ -51,7 +51,11 @@ public static class Host
 			character.AddComponent<AudioSource>();
 			character.AddComponent<Character>();
 			Resources.Register("Prefabs/Characters/" + CHARACTERS[i], character);
-			Resources.Register("Prefabs/Level" + (i + 1), BuildLevel("Level" + (i + 1)));
+		}
+		// One layout serves all three rounds.
+		for(int level = 1; level <= 3; level++)
+		{
+			Resources.Register("Prefabs/Level" + level, BuildLevel("Level" + level));
 		}
 		Engine.Load(0);
 	}
