@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -180,9 +181,26 @@ public class GameTests
 		Assert.Equal("Characters/BaiFu/BaiFu_Idle01", baiFu.sprite.name);
 		Frames(40);
 		Assert.Equal("Characters/BaiFu/BaiFu_Idle02", baiFu.sprite.name);
+		// The idle loop (1.5 s) keeps its length: ten loops take 750 frames.
+		List<int> changes = new List<int>();
+		for(int i = 0; i < 830; i++)
+		{
+			string last = baiFu.sprite.name;
+			Frames(1);
+			if(last != baiFu.sprite.name)
+			{
+				changes.Add(i);
+			}
+		}
+		Assert.InRange(changes[20] - changes[0], 749, 751);
 		Frames(1, KeyCode.E);
 		Frames(8);
 		Assert.Contains("sound Sounds/BaiFu/Attack", output.ToString());
+		Assert.Equal("Characters/BaiFu/BaiFu_NormalAttack03", baiFu.sprite.name);
+		// Letting go of a walk key in the punch does not cut it.
+		Frames(20);
+		Frames(1, KeyCode.D, KeyCode.E);
+		Frames(8);
 		Assert.Equal("Characters/BaiFu/BaiFu_NormalAttack03", baiFu.sprite.name);
 	}
 	
@@ -271,6 +289,21 @@ public class GameTests
 		Assert.Contains("sound Sounds/Shaolin/Spawn", output.ToString());
 		string[] bound = Bindings();
 		Assert.All(Enumerable.Range(0, 3), player => Assert.NotEqual(NAMES[player], bound[player]));
+	}
+	
+	[Fact]
+	public void AKnockedOutCharacterDiesThoughItsPlayerLetsGoOfAWalkKey()
+	{
+		StartRound();
+		Frames(1, KeyCode.RightArrow);
+		Place(-1, 7, -2);
+		for(int i = 0; i < 20 && Count("sound Sounds/BaiFu/Death") == 0; i++)
+		{
+			Frames(1, KeyCode.Return, KeyCode.D);
+			Frames(30);
+		}
+		Assert.Contains("sound Sounds/BaiFu/Death", output.ToString());
+		Assert.StartsWith("gui: UI/P1 | UI/0_32 | UI/P2 | UI/0_32 | UI/P3 | UI/1_32", LastGui());
 	}
 	
 	[Fact]

@@ -460,6 +460,8 @@ public class Character : MonoBehaviour
 	{
 		if(IsGrounded() &&
 		   state != Character.State.IDLE &&
+		   state != Character.State.HIT &&
+		   state != Character.State.PUNCHING &&
 		   state != Character.State.DEAD)
 		{
 			ChangeState(Character.State.IDLE);
@@ -488,6 +490,8 @@ public class Character : MonoBehaviour
 	{
 		if(IsGrounded() &&
 		   state != Character.State.IDLE &&
+		   state != Character.State.HIT &&
+		   state != Character.State.PUNCHING &&
 		   state != Character.State.DEAD)
 		{
 			ChangeState(Character.State.IDLE);

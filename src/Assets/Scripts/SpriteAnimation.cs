@@ -42,7 +42,7 @@ public class SpriteAnimation
 			{
 				if(looping)
 				{
-					timeRemaining = duration - timeRemaining;
+					timeRemaining = duration + timeRemaining;
 					playing = true;
 				}
 				else
