@@ -608,8 +608,8 @@ public class Character : MonoBehaviour
 	private void DrawHealthBar()
 	{
 		Camera foregroundCamera = GameObject.Find("Foreground Camera").GetComponent<Camera>();
-		var healthBarFull = (Texture)((Texture)Resources.Load("UI/healthBar_full"));
-		var healthBarEmpty = (Texture)((Texture)Resources.Load("UI/healthBar_empty"));
+		var healthBarFull = (Texture)Resources.Load("UI/healthBar_full");
+		var healthBarEmpty = (Texture)Resources.Load("UI/healthBar_empty");
 		Vector3 leftPosition = transform.position;
 		leftPosition.y += GetExtents().y*2.0f + DISTANCE_BETWEEN_HEALTH_BAR_AND_HEAD[(int)type];
 		leftPosition.x -= GetExtents().x;
@@ -741,7 +741,7 @@ public class Character : MonoBehaviour
 		return Physics2D.Raycast(new Vector2(transform.position.x-extents.x-EPSILON,
 			transform.position.y + extents.y*2.0f - EPSILON),
 			-Vector2.up,
-			extents.y*2.0f - HIT_DURATION);
+			extents.y*2.0f - 2.0f*EPSILON);
 	}
 	
 	
@@ -751,7 +751,7 @@ public class Character : MonoBehaviour
 		return Physics2D.Raycast(new Vector2(transform.position.x+extents.x+EPSILON,
 			transform.position.y + extents.y*2.0f - EPSILON),
 			-Vector2.up,
-			extents.y*2.0f - HIT_DURATION);
+			extents.y*2.0f - 2.0f*EPSILON);
 	}
 	
 	
