@@ -44,9 +44,8 @@ public class CameraBehaviour : MonoBehaviour
 			else
 			{
 				float newHeight = cameraRect.width/4.0f*3.0f;
-				float newY = newHeight;
-				cameraRect.y -= (newY - cameraRect.height)/2.0f;
-				cameraRect.height = newY;
+				cameraRect.y -= (newHeight - cameraRect.height)/2.0f;
+				cameraRect.height = newHeight;
 			}
 			
 			// Do the actual camera viewport setting.
