@@ -198,7 +198,7 @@ public class Game : MonoBehaviour
 			
 			string message = "Winner unknown (bug)";
 			
-			if(playerRoundScores[0] > playerRoundScores[1] && playerRoundScores[0] > playerRoundScores[1])
+			if(playerRoundScores[0] > playerRoundScores[1] && playerRoundScores[0] > playerRoundScores[2])
 			{
 				message = "Player 1 won the round!";
 			}
@@ -239,7 +239,7 @@ public class Game : MonoBehaviour
 			{
 				string message = "Winner unknown (bug)";
 
-				if(playerScores[0] > playerScores[1] && playerScores[0] > playerScores[1])
+				if(playerScores[0] > playerScores[1] && playerScores[0] > playerScores[2])
 				{
 					message = "Player 1 won the game.\nCongratulations!";
 				}
